@@ -60,8 +60,17 @@ public static class Host
         return sLeaser;
     }
 
-    public static void Update(Room room, int times)
+    /// <summary>Lights a pebble with a hit as the game does; a pebble that has not updated yet has no spent timer, so it is updated first.</summary>
+    public static void Hit(FivePebbles.FivePebbles pebble, Creature target)
     {
-        for (int i = 0; i < times; i++) room.Update();
+        pebble.room.Update();
+        Random.InitState(1);
+        Assert.True(pebble.HitSomething(new SharedPhysics.CollisionResult(target, target.mainBodyChunk), false));
+    }
+
+    /// <summary>Updates the room until the pebble is used up, at most the given number of times.</summary>
+    public static void UpdateUntilGone(FivePebbles.FivePebbles pebble, int times = 3000)
+    {
+        for (int i = 0; i < times && !pebble.slatedForDeletion; i++) pebble.room.Update();
     }
 }

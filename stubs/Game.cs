@@ -332,14 +332,9 @@ public class RoomCamera(Room room)
 
     public class SpriteLeaser
     {
-        public IDrawable drawableObject;
         public FSprite[] sprites;
 
-        public SpriteLeaser(IDrawable obj, RoomCamera rCam)
-        {
-            drawableObject = obj;
-            obj.InitiateSprites(this, rCam);
-        }
+        public SpriteLeaser(IDrawable obj, RoomCamera rCam) => obj.InitiateSprites(this, rCam);
     }
 }
 

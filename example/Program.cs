@@ -29,6 +29,7 @@ foreach (var tab in options.Tabs)
 }
 
 // 3. A world with one realized room, a camera, a creature, a player and a dozen rocks.
+// Seeded so that each run rolls the same pebbles.
 UnityEngine.Random.InitState(10);
 var game = new RainWorldGame(rainWorld);
 var world = new World(game, 1);

@@ -395,6 +395,8 @@ namespace FivePebbles
 			FivePebblesCWT.getData(pebble).fuse = 0;
 			FivePebblesCWT.getData(pebble).usage = 0;
 			room.AddObject(pebble);
+			room.abstractRoom.AddEntity(abstractPebble);
+			room.abstractRoom.RemoveEntity(self.abstractPhysicalObject);
 			self.Destroy();
 		}
 

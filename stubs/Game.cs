@@ -64,6 +64,12 @@ public class AbstractRoom(World world, int index)
     public World world = world;
     public int index = index;
     public Room realizedRoom;
+    // What the room holds while it is not realized, and what it realizes again on a revisit.
+    public List<AbstractPhysicalObject> entities = new();
+
+    public void AddEntity(AbstractPhysicalObject entity) => entities.Add(entity);
+
+    public void RemoveEntity(AbstractPhysicalObject entity) => entities.Remove(entity);
 }
 
 public record struct EntityID(int spawner, int number)

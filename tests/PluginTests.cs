@@ -36,6 +36,7 @@ public class PluginTests
     {
         var room = Host.NewRoom();
         var rock = Host.Abstract(room, AbstractPhysicalObject.AbstractObjectType.Rock, 3, 4);
+        room.abstractRoom.AddEntity(rock);
         rock.Realize();
         rock.realizedObject.PlaceInRoom(room);
         ModOptions.PebbleChance.Value = chance;
@@ -52,6 +53,8 @@ public class PluginTests
         var pebbles = room.updateList.OfType<FivePebbles.FivePebbles>().ToList();
         Assert.Equal(replaced ? 1 : 0, pebbles.Count);
         if (replaced) Assert.Equal(rock.realizedObject.firstChunk.pos, pebbles[0].firstChunk.pos);
+        // The room keeps the pebble in the rock's place when it is left and visited again.
+        Assert.Equal(replaced ? pebbles[0].abstractPhysicalObject : rock, Assert.Single(room.abstractRoom.entities));
     }
 
     [Theory]

@@ -466,7 +466,11 @@ namespace FivePebbles
 				}
 				self.room.PlaySound(SoundID.Snail_Pop, pos);
 			}
-			if (data.usage < 0) self.Destroy();  
+			if (data.usage < 0)
+			{
+				self.room.abstractRoom.RemoveEntity(self.abstractPhysicalObject);
+				self.Destroy();
+			}
 		}
 
 		private void Weapon_SetRandomSpin(On.Weapon.orig_SetRandomSpin orig, Weapon self)

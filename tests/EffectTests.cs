@@ -15,6 +15,7 @@ public class EffectTests
         Host.UpdateUntilGone(pebble);
 
         Assert.True(pebble.slatedForDeletion);
+        Assert.Empty(room.abstractRoom.entities);
         Assert.Equal(pebble.firstChunk.pos, room.updateList.OfType<Explosion>().Single().pos);
     }
 
@@ -90,6 +91,7 @@ public class EffectTests
         Host.UpdateUntilGone(orange);
         Assert.True(orange.slatedForDeletion);
         Assert.True(red.getData().usage >= 1);
+        Assert.Equal(red.abstractPhysicalObject, Assert.Single(room.abstractRoom.entities));
 
         Host.Hit(red, creature);
         room.Update();

@@ -41,10 +41,11 @@ public static class Host
 
     public static Player NewPlayer(Room room, int x, int y) => Place(room, new Player(Abstract(room, AbstractPhysicalObject.AbstractObjectType.Creature, x, y), room.world));
 
-    /// <summary>Realizes a pebble as the game realizes a loaded one, and draws it once so that it takes its colour.</summary>
+    /// <summary>Realizes a pebble as the game realizes one that its room holds, and draws it once so that it takes its colour.</summary>
     public static FivePebbles.FivePebbles NewPebble(Room room, float hue, int x = 5, int y = 5)
     {
         var abstractPebble = new FivePebblesAbstract(room.world, new WorldCoordinate(0, x, y, 0), room.game.GetNewID()) { hue = hue };
+        room.abstractRoom.AddEntity(abstractPebble);
         abstractPebble.Realize();
         var pebble = Place(room, (FivePebbles.FivePebbles)abstractPebble.realizedObject);
         Draw(room, pebble);

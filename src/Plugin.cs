@@ -50,7 +50,7 @@ namespace FivePebbles
 		{
 			// Only smoke systems registered by the green pebble effect get the poison tint. All
 			// other haze keeps its normal colour.
-			if (PoisonSmoke.TryGetValue(self.owner, out var outValue))
+			if (PoisonSmoke.TryGetValue(self.owner, out _))
 			{
 				// Tints the haze toward a fixed dark green at 80% weight. The colour ramp is
 				// indexed by age over a span of 1 to (5 + 15 * power), so stronger smoke stays
@@ -64,15 +64,12 @@ namespace FivePebbles
 		{
 			if (self.grasps[0] != null && self.grasps[1] != null)
 			{
-				var grasp0 = self.grasps[0].grabbed;
-				var grasp1 = self.grasps[1].grabbed;
 				if (self.input[0].y == 1)
 				{
-					if (grasp0 is FivePebbles && grasp1 is FivePebbles)
+					if (self.grasps[0].grabbed is FivePebbles pebble0 && self.grasps[1].grabbed is FivePebbles pebble1)
 					{
 						if (!ModOptions.DisableFuse.Value)
 						{
-							FivePebbles pebble0 = (FivePebbles)grasp0, pebble1 = (FivePebbles)grasp1;
 							// prevents spamming pressing of craft to send special pebbles.
 							if (pebble0.rockColor == pebble0.Orange)
 							{
@@ -118,11 +115,11 @@ namespace FivePebbles
 		private void PhysicalObject_TerrainImpact(On.PhysicalObject.orig_TerrainImpact orig, PhysicalObject self, int chunk, IntVector2 direction, float speed, bool firstContact)
         {
             orig(self, chunk, direction, speed, firstContact);
-            if (self is FivePebbles)
+            if (self is FivePebbles pebble)
             {
 				if (speed > 13f & firstContact)
 				{
-					startFuse(self as FivePebbles);
+					startFuse(pebble);
 				}
             }
         }
@@ -152,9 +149,9 @@ namespace FivePebbles
 				return false;
 			}
 
-			if (self is FivePebbles)
+			if (self is FivePebbles pebble)
 			{
-				startFuse(self as FivePebbles);
+				startFuse(pebble);
 			}
 			return orig(self, result, eu);
 		}
@@ -164,17 +161,15 @@ namespace FivePebbles
 			var data = FivePebblesCWT.getData(self);
 			if (self.rockColor == Color.red)
 			{
-				var num = Vector2.Lerp(self.firstChunk.pos, self.firstChunk.lastPos, 0.35f);
-				self.room.AddObject(new SootMark(self.room, num, 40f, true));
-				Room room = self.room;
+				var sootPos = Vector2.Lerp(self.firstChunk.pos, self.firstChunk.lastPos, 0.35f);
+				self.room.AddObject(new SootMark(self.room, sootPos, 40f, true));
 				Vector2 pos = self.firstChunk.pos;
-				Color effectColor = self.color;
-				room.AddObject(new Explosion(room, self, pos, 7, 250f, 6.2f, 2f, 280f, 0.25f, self.thrownBy, 0.7f, 160f, 1f));
-				room.AddObject(new Explosion.ExplosionLight(pos, 280f, 1f, 7, effectColor));
-				room.AddObject(new Explosion.ExplosionLight(pos, 230f, 1f, 3, new Color(1f, 1f, 1f)));
-				room.AddObject(new ExplosionSpikes(room, pos, 14, 30f, 9f, 7f, 170f, effectColor));
-				room.AddObject(new ShockWave(pos, 330f, 0.045f, 5, false));
-				self.room.PlaySound(SoundID.Bomb_Explode, num);
+				self.room.AddObject(new Explosion(self.room, self, pos, 7, 250f, 6.2f, 2f, 280f, 0.25f, self.thrownBy, 0.7f, 160f, 1f));
+				self.room.AddObject(new Explosion.ExplosionLight(pos, 280f, 1f, 7, self.color));
+				self.room.AddObject(new Explosion.ExplosionLight(pos, 230f, 1f, 3, new Color(1f, 1f, 1f)));
+				self.room.AddObject(new ExplosionSpikes(self.room, pos, 14, 30f, 9f, 7f, 170f, self.color));
+				self.room.AddObject(new ShockWave(pos, 330f, 0.045f, 5, false));
+				self.room.PlaySound(SoundID.Bomb_Explode, sootPos);
 				return true;
 			}
 			else if(self.rockColor == Color.green)
@@ -245,18 +240,16 @@ namespace FivePebbles
 			{
 				// Glow duration: (0.5 + 30 * darkness) * 40. For example, darkness 0.5 gives 620
 				// ticks.
-				int num = (int)((0.5 + 30 * self.darkness) * 40);
-				float num2 = self.darkness * 5f * (data.timer / 20f);
-				return SetGlow(data, self, 1f, num2, num);
+				int glowTime = (int)((0.5 + 30 * self.darkness) * 40);
+				float glowRad = self.darkness * 5f * (data.timer / 20f);
+				return SetGlow(data, self, 1f, glowRad, glowTime);
 			}
 			else if(self.rockColor == Color.blue)
             {
                 if (self.thrownBy != null)
                 {
                     Vector2 pos = self.firstChunk.pos;
-                    Creature thrownBy = self.thrownBy;
-                    BodyChunk[] bodyChunks = thrownBy.bodyChunks;
-                    foreach (BodyChunk bodyChunk in bodyChunks)
+                    foreach (BodyChunk bodyChunk in self.thrownBy.bodyChunks)
                     {
                         // Teleports every body chunk of the thrower onto the pebble. Clearing
                         // thrownBy afterwards makes the pull happen only once.
@@ -265,13 +258,13 @@ namespace FivePebbles
 					self.room.PlaySound(SoundID.Death_Lightning_Spark_Object, pos);
 					self.thrownBy = null;
                 }
-                int num = (int)(self.darkness * 5f + 8f);
-                // Brightness follows sin(timer / num * π)^0.4, so it rises and falls once over the
-                // num-tick timer.
-                float num3 = Mathf.Pow(Mathf.Sin((float)data.timer / (float)num * Mathf.PI), 0.4f);
-				data.lightIntensity = num3;
-				float num4 = Mathf.Lerp(45f, 150f, num3) * 45f + 10f * UnityEngine.Random.value;
-				return SetGlow(data, self, 1f, num4, num);
+                int flashTime = (int)(self.darkness * 5f + 8f);
+                // Brightness follows sin(timer / flashTime * π)^0.4, so it rises and falls once
+                // over the flashTime-tick timer.
+                float brightness = Mathf.Pow(Mathf.Sin((float)data.timer / flashTime * Mathf.PI), 0.4f);
+				data.lightIntensity = brightness;
+				float glowRad = Mathf.Lerp(45f, 150f, brightness) * 45f + 10f * UnityEngine.Random.value;
+				return SetGlow(data, self, 1f, glowRad, flashTime);
 			}
 			else if (self.rockColor == self.Orange)
 			{
@@ -301,7 +294,7 @@ namespace FivePebbles
 					// chunk. Later matches are ignored.
 					if(otherObj is FivePebbles fp && otherObj != self && Custom.DistLess(self.bodyChunks[0].pos, otherObj.bodyChunks[0].pos, 40))
                     {
-						return (otherObj as FivePebbles);
+						return fp;
                     }
                 }
             }
@@ -355,12 +348,12 @@ namespace FivePebbles
 
 		private void Rock_Update(On.Rock.orig_Update orig, Rock self, bool eu)
 		{
-			if (self is FivePebbles && !ModOptions.DisableFuse.Value)
+			if (self is FivePebbles pebble && !ModOptions.DisableFuse.Value)
 			{
-				FivePebblesBlow(self as FivePebbles);
+				FivePebblesBlow(pebble);
 			}
 
-			if(FivePebbleCandidates.TryGetValue(self, out var outValue))
+			if(FivePebbleCandidates.TryGetValue(self, out _))
 			{
 				FivePebbleCandidates.Remove(self);
 				// Each rock is rolled exactly once, since it is removed from the table first.
@@ -435,8 +428,8 @@ namespace FivePebbles
 					// darkness. Each blink has a 0.02% chance to self-ignite the fuse.
 					if(Mathf.Abs(data.fuse) % (int)(80f - self.darkness * 40f) == 0)
                     {
-						(self as PlayerCarryableItem).blink = 5;
-						if (UnityEngine.Random.value < 0.2f) (otherFP as PlayerCarryableItem).blink = 5;
+						self.blink = 5;
+						if (UnityEngine.Random.value < 0.2f) otherFP.blink = 5;
 						if (UnityEngine.Random.value < 0.0002f) data.fuse = 2;
                     }
                 }

@@ -10,7 +10,7 @@ namespace FivePebbles
 		{
 			orig(self, sLeaser, rCam, timeStacker, camPos);
 			// Puffs of green pebbles take the same tint as their segments in BlackHazeSegment_MyColor.
-			if (PoisonSmoke.TryGetValue(self.owner, out var outValue))
+			if (PoisonSmoke.TryGetValue(self.owner, out _))
 			{
 				foreach (FSprite sprite in sLeaser.sprites)
 				{
@@ -25,8 +25,8 @@ namespace FivePebbles
 			foreach (var obj in self.room.updateList)
 			{
 				// Each poison puff that covers the main body chunk counts once for this creature.
-				if (obj is Smoke.BlackHaze.BigBlackHaze haze && PoisonSmoke.TryGetValue(haze.owner, out var outValue)
-					&& !data.offendingParticles.TryGetValue(haze, out var counted) && Custom.DistLess(haze.pos, self.mainBodyChunk.pos, haze.rad))
+				if (obj is Smoke.BlackHaze.BigBlackHaze haze && PoisonSmoke.TryGetValue(haze.owner, out _)
+					&& !data.offendingParticles.TryGetValue(haze, out _) && Custom.DistLess(haze.pos, self.mainBodyChunk.pos, haze.rad))
 				{
 					data.offendingParticles.Add(haze, haze);
 					data.offenders++;

@@ -67,7 +67,7 @@ internal class FivePebblesFisob : Fisob
         // First, let's load our essential data which we will always set
         // Important: EntityID must always be set
 
-        var abPos = new FivePebblesAbstract(world, saveData.Pos, saveData.ID)
+        var abstractPebble = new FivePebblesAbstract(world, saveData.Pos, saveData.ID)
         {
             hue = float.TryParse(values[0], out float hue) ? hue : 0f,
             saturation = float.TryParse(values[1], out float saturation) ? saturation : 1f,
@@ -80,16 +80,16 @@ internal class FivePebblesFisob : Fisob
         // axis.
         if (unlock is SandboxUnlock su)
         {
-            abPos.hue = su.Data / 100f;
+            abstractPebble.hue = su.Data / 100f;
 
             if (su.Data == 0)
             {
-                abPos.scaleX += 0.2f;
-                abPos.scaleY += 0.2f;
+                abstractPebble.scaleX += 0.2f;
+                abstractPebble.scaleY += 0.2f;
             }
         }
 
-        return abPos;
+        return abstractPebble;
     }
 
     public override ItemProperties Properties(PhysicalObject forObject)
@@ -186,7 +186,6 @@ public class FivePebbles : Rock
     public FivePebbles(FivePebblesAbstract abstr, Vector2 pos, Vector2 vel) : base(abstr, abstr.world)
     {
         Abstr = abstr;
-        bodyChunks = new BodyChunk[1];
         bodyChunks = new BodyChunk[]
         {
             new BodyChunk(this, 0, abstractPhysicalObject.Room.realizedRoom.MiddleOfTile(abstractPhysicalObject.pos.Tile), 8f, 0.12f)
@@ -252,11 +251,11 @@ public class FivePebbles : Rock
     public override void DrawSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, float timeStacker, Vector2 camPos)
     {
         base.DrawSprites(sLeaser, rCam, timeStacker, camPos);
-        Vector2 vector = Vector2.Lerp(firstChunk.lastLastPos, firstChunk.pos, timeStacker);
+        Vector2 drawPos = Vector2.Lerp(firstChunk.lastLastPos, firstChunk.pos, timeStacker);
 
         var data = this.getData();
 
-        // funny rainbow mode demonstration thingy that is shockingâ„¢ visually and is semi resource intensive
+        // funny rainbow mode demonstration thingy that is shocking™ visually and is semi resource intensive
         if (ModOptions.RainbowMode.Value)
         {
             foreach (FSprite sprite in sLeaser.sprites)
@@ -270,41 +269,41 @@ public class FivePebbles : Rock
                     rotation = 0f;
                 }
                 rotation++;
-                Color red, nextColor;
+                Color bandColor, nextColor;
                 if (rotation < 360f / 5f)
                 {
-                    red = Color.red;
+                    bandColor = Color.red;
                     nextColor = Orange;
                 }
                 else if (rotation < 360f / 5f * 2f)
                 {
-                    red = Orange;
+                    bandColor = Orange;
                     nextColor = Color.yellow;
                 }
                 else if (rotation < 360f / 5f * 3f)
                 {
-                    red = Color.yellow;
+                    bandColor = Color.yellow;
                     nextColor = Color.green;
                 }
                 else if (rotation < 360f / 5f * 4f)
                 {
-                    red = Color.green;
+                    bandColor = Color.green;
                     nextColor = Color.blue;
                 }
                 else
                 {
-                    red = Color.blue;
+                    bandColor = Color.blue;
                     nextColor = Color.red;
                 }
                 if (sprite == sLeaser.sprites[2]) sprite.color = new Color(1f, 1f, 1f);
-                else sprite.color = Color.Lerp(red, nextColor, rotation % (360f / 5f) / (360f / 5f));
+                else sprite.color = Color.Lerp(bandColor, nextColor, rotation % (360f / 5f) / (360f / 5f));
             }
         }
 
-        HandleBluePebbleFlash(sLeaser, rCam, timeStacker, camPos, vector, data);
+        HandleBluePebbleFlash(sLeaser, rCam, timeStacker, camPos, drawPos, data);
     }
 
-    private void HandleBluePebbleFlash(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, float timeStacker, Vector2 camPos, Vector2 vector, FivePebblesCWT.Data data)
+    private void HandleBluePebbleFlash(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, float timeStacker, Vector2 camPos, Vector2 drawPos, FivePebblesCWT.Data data)
     {
         // The flash runs only on pebbles whose palette resolved to blue and only once data.timer
         // is past 3. Any other state resets sprite 2 to the Basic shader with alpha 0, which hides
@@ -327,8 +326,8 @@ public class FivePebbles : Rock
             Debug.Log(sLeaser.sprites[2].shader.name);
             Debug.Log(sLeaser.sprites[2].alpha);
             sLeaser.sprites[2].shader = rCam.room.game.rainWorld.Shaders["FlareBomb"];
-            sLeaser.sprites[2].x = vector.x - camPos.x + Mathf.Lerp(lastFlickerDir.x, flickerDir.x, timeStacker);
-            sLeaser.sprites[2].y = vector.y - camPos.y + Mathf.Lerp(lastFlickerDir.y, flickerDir.y, timeStacker);
+            sLeaser.sprites[2].x = drawPos.x - camPos.x + Mathf.Lerp(lastFlickerDir.x, flickerDir.x, timeStacker);
+            sLeaser.sprites[2].y = drawPos.y - camPos.y + Mathf.Lerp(lastFlickerDir.y, flickerDir.y, timeStacker);
             sLeaser.sprites[2].scale = Mathf.Lerp(lastFlashRad, flashRad, timeStacker) / 16f;
             sLeaser.sprites[2].alpha = Mathf.Lerp(lastFlashAlpha, flashAlpha, timeStacker);
         }

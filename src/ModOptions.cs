@@ -53,8 +53,8 @@ public class ModOptions : OptionInterface
     }
     private void AddLabel(float x, float y, string message, int tab = 0)
     {
-        var OpLabel = new OpLabel(x, y, message);
-        Tabs[tab].AddItems(OpLabel);
+        var opLabel = new OpLabel(x, y, message);
+        Tabs[tab].AddItems(opLabel);
     }
 
     /// <summary>
@@ -75,12 +75,9 @@ public class ModOptions : OptionInterface
         Tabs[tab].AddItems(opCheckBox, opLabel);
     }
 
-    /// <summary>
-    /// The parameter x is the slider's width in pixels, while _x and _y give its position.
-    /// </summary>
-    private void AddSlider(Configurable<int> optionText, float _x, float _y, int x, int max, bool hideLabel = false, int tab = 0)
+    private void AddSlider(Configurable<int> optionText, float x, float y, int width, int max, bool hideLabel = false, int tab = 0)
     {
-        var opSlider = new OpSlider(optionText, new Vector2(_x, _y), x)
+        var opSlider = new OpSlider(optionText, new Vector2(x, y), width)
         {
             max = max,
             hideLabel = hideLabel
@@ -88,18 +85,18 @@ public class ModOptions : OptionInterface
         Tabs[tab].AddItems(opSlider);
     }
 
-    private void AddFloatSlider(Configurable<float> optionText, float _x, float _y, int x, byte deciPlace, bool vertical, bool hideLabel = false, int tab = 0)
+    private void AddFloatSlider(Configurable<float> optionText, float x, float y, int width, byte deciPlace, bool vertical, bool hideLabel = false, int tab = 0)
     {
-        var opFloatSlider = new OpFloatSlider(optionText, new Vector2(_x, _y), x, deciPlace, vertical)
+        var opFloatSlider = new OpFloatSlider(optionText, new Vector2(x, y), width, deciPlace, vertical)
         {
             hideLabel = hideLabel
         };
         Tabs[tab].AddItems(opFloatSlider);
     }
 
-    private void AddComboBox(Configurable<string> optionText, float _x, float _y, float x, List<ListItem> listItems, int tab = 0)
+    private void AddComboBox(Configurable<string> optionText, float x, float y, float width, List<ListItem> listItems, int tab = 0)
     {
-        var opComboBox = new OpComboBox(optionText, new Vector2(_x, _y), x, listItems);
+        var opComboBox = new OpComboBox(optionText, new Vector2(x, y), width, listItems);
         Tabs[tab].AddItems(opComboBox);
     }
 
